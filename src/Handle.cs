@@ -181,25 +181,26 @@ namespace Cyrivan.Live
 
 		public void Tick()
 		{
-			// Handlers run while the lock is held, so a handler that calls ChatMessage on another
-			// thread blocks that thread until the batch ends; on the same thread it would modify
-			// the list during enumeration and throw.
+			Chat[] chatBatch;
 			lock (chats)
 			{
-				foreach (var chat in chats)
-				{
-					ChatEvent?.Invoke(chat);
-				}
+				chatBatch = chats.ToArray();
 				chats.Clear();
 			}
+			foreach (var chat in chatBatch)
+			{
+				ChatEvent?.Invoke(chat);
+			}
 
+			Gift[] giftBatch;
 			lock (gifts)
 			{
-				foreach (var gift in gifts)
-				{
-					GiftEvent?.Invoke(gift);
-				}
+				giftBatch = gifts.ToArray();
 				gifts.Clear();
+			}
+			foreach (var gift in giftBatch)
+			{
+				GiftEvent?.Invoke(gift);
 			}
 
 			// The flags are plain bools without a lock; a trigger set between the check and the
