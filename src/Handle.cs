@@ -203,18 +203,18 @@ namespace Cyrivan.Live
 				GiftEvent?.Invoke(gift);
 			}
 
-			// The flags are plain bools without a lock; a trigger set between the check and the
-			// reset is lost. Connect is always raised before disconnect within one tick.
-			if (triggerConnect)
-			{
-				ConnectedEvent?.Invoke();
-				triggerConnect = false;
-			}
-
+			// The flags are plain bools without a lock, reset before raising so that a trigger set
+			// meanwhile waits for the next tick. Disconnect is raised before connect within one tick.
 			if (triggerDisconnect)
 			{
-				DisconnectedEvent?.Invoke();
 				triggerDisconnect = false;
+				DisconnectedEvent?.Invoke();
+			}
+
+			if (triggerConnect)
+			{
+				triggerConnect = false;
+				ConnectedEvent?.Invoke();
 			}
 		}
 	}

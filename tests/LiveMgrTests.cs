@@ -84,7 +84,15 @@ public class LiveMgrTests
 	public void TriggersRaiseOnceAndThosePendingAtInitAreDropped()
 	{
 		var got = new List<string>();
-		Action connected = () => got.Add("connected"), disconnected = () => got.Add("disconnected");
+		Action connected = () => got.Add("connected");
+		Action disconnected = () =>
+		{
+			got.Add("disconnected");
+			if (got.Count == 1)
+			{
+				mgr.TriggerDisconnect(); // as a channel thread may while subscribers run
+			}
+		};
 		mgr.ConnectedEvent += connected;
 		mgr.DisconnectedEvent += disconnected;
 		mgr.TriggerDisconnect();
@@ -98,7 +106,7 @@ public class LiveMgrTests
 		mgr.Terminate();
 		mgr.ConnectedEvent -= connected;
 		mgr.DisconnectedEvent -= disconnected;
-		Assert.Equal(new[] { "connected", "disconnected" }, got);
+		Assert.Equal(new[] { "disconnected", "connected", "disconnected" }, got);
 	}
 
 	[Fact]
