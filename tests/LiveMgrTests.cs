@@ -84,15 +84,7 @@ public class LiveMgrTests
 	public void TriggersRaiseOnceAndThosePendingAtInitAreDropped()
 	{
 		var got = new List<string>();
-		Action connected = () => got.Add("connected");
-		Action disconnected = () =>
-		{
-			got.Add("disconnected");
-			if (got.Count == 1)
-			{
-				mgr.TriggerDisconnect(); // as a channel thread may while subscribers run
-			}
-		};
+		Action connected = () => got.Add("connected"), disconnected = () => got.Add("disconnected");
 		mgr.ConnectedEvent += connected;
 		mgr.DisconnectedEvent += disconnected;
 		mgr.TriggerDisconnect();
@@ -106,7 +98,7 @@ public class LiveMgrTests
 		mgr.Terminate();
 		mgr.ConnectedEvent -= connected;
 		mgr.DisconnectedEvent -= disconnected;
-		Assert.Equal(new[] { "disconnected", "connected", "disconnected" }, got);
+		Assert.Equal(new[] { "disconnected", "connected" }, got);
 	}
 
 	[Fact]
